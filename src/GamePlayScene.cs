@@ -699,7 +699,7 @@ public class GamePlayScene : BasicUI {
 		endGameElement.SetActive (true);
 
 		// Spaces become '+' to build a dictionary search query for each word.
-		clearedText1.GetComponentInChildren<UrlButton> ().SetUrl ("https://www.google.co.th/#q=define+" + answerString.ToLower ().Replace (' ', '+'));
+		clearedText1.GetComponentInChildren<UrlButton> ().SetUrl ("https://www.google.co.th/#q=define+" + fullAnswerString.ToLower ().Replace (' ', '+'));
 		clearedText2.GetComponentInChildren<UrlButton> ().SetUrl ("https://www.google.co.th/#q=define+" + wordText1.GetComponent<Text> ().text.ToLower ().Replace (' ', '+'));
 		clearedText3.GetComponentInChildren<UrlButton> ().SetUrl ("https://www.google.co.th/#q=define+" + wordText2.GetComponent<Text> ().text.ToLower ().Replace (' ', '+'));
 		clearedText4.GetComponentInChildren<UrlButton> ().SetUrl ("https://www.google.co.th/#q=define+" + wordText3.GetComponent<Text> ().text.ToLower ().Replace (' ', '+'));

@@ -1,0 +1,35 @@
+// Stand-in for Unity Ads (an ad service, not on these machines): not supported, as on a desktop,
+// unless a test sets isSupported; a show plays to its end.
+using System;
+
+namespace UnityEngine.Advertisements {
+
+	public enum ShowResult {
+		Failed,
+		Skipped,
+		Finished
+	}
+
+	public class ShowOptions {
+		public Action<ShowResult> resultCallback;
+	}
+
+	public static class Advertisement {
+		public static bool isSupported = false;
+
+		public static bool IsReady () {
+			return isSupported;
+		}
+
+		public static bool IsReady (string placementId) {
+			return isSupported;
+		}
+
+		public static void Show () {
+		}
+
+		public static void Show (string placementId, ShowOptions options) {
+			options.resultCallback (ShowResult.Finished);
+		}
+	}
+}
