@@ -3,7 +3,6 @@
 // keys read from the console, a command a line.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -19,7 +18,7 @@ public static class Host {
 
 	public static void Main () {
 		Start (Environment.GetEnvironmentVariable ("GAME_PREFS") ?? "playerprefs.txt");
-		Console.Write (Show ());
+		Console.Write ("menu: arcade | random\n" + Show ());
 		string line;
 		while (!Application.hasQuit && (line = Console.ReadLine ()) != null && line.Trim () != "quit") {
 			try {

@@ -87,15 +87,12 @@ namespace UnityEngine {
 			return ((Prefab) original).build ();
 		}
 
+		// The object and its children go at the end of the frame.
 		public static void Destroy (Object obj) {
-			var component = obj as Component;
-			if (component != null) {
-				component.gameObject.components.Remove (component);
-			} else {
-				((GameObject) obj).destroyed = true;
-				foreach (var child in ((GameObject) obj).transform.children) {
-					Destroy (child.gameObject);
-				}
+			var gameObject = (GameObject) obj;
+			gameObject.destroyed = true;
+			foreach (var child in gameObject.transform.children) {
+				Destroy (child.gameObject);
 			}
 		}
 
