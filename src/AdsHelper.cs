@@ -37,6 +37,8 @@ public class AdsHelper {
 			}
 			
 			singleton = new AdsHelper();
+			// A failed load is handled as a close, so the next LoadRewardedIfNeeded requests again.
+			RewardBasedVideoAd.Instance.OnAdFailedToLoad += singleton.HandleRewardBasedVideoClosed;
 			
 			singleton.LoadRewardedIfNeeded();
 			singleton.LoadInterstitialIfNeeded();
@@ -46,8 +48,8 @@ public class AdsHelper {
 	}
 	
 	public void LoadRewardedIfNeeded () {
-		// The flag stays false after a request until the rewarded video closes, so repeated calls
-		// do not issue duplicate loads while one is pending or showing.
+		// The flag stays false after a request until the rewarded video closes or fails to load, so
+		// repeated calls do not issue duplicate loads while one is pending or showing.
 		if (admobRewardedRefreshNeeded && !RewardBasedVideoAd.Instance.IsLoaded()) {
 			admobRewardedRefreshNeeded = false;
 		
@@ -70,6 +72,7 @@ public class AdsHelper {
 			}
 			interstitial = new InterstitialAd (admobInterstitialId);
 			interstitial.OnAdClosed += HandleOnAdClosed;
+			interstitial.OnAdFailedToLoad += HandleOnAdClosed;
 			AdRequest request = new AdRequest.Builder()
 				.AddTestDevice ("SIMULATOR")
 				.AddTestDevice ("0AB0196181776D768E88CD36FD63B727")
@@ -148,10 +151,12 @@ public class AdsHelper {
 	}
 	
 	private void HandleShowResult(ShowResult result) {
-        // The callback runs for every show result, including skipped or failed, and is cleared so
-        // a later result cannot reward twice.
+        // The callback runs only for a video watched to its end, and is cleared so a later result
+        // cannot reward twice.
         if (_rewardedAdsCallback != null) {
-			_rewardedAdsCallback();
+			if (result == ShowResult.Finished) {
+				_rewardedAdsCallback();
+			}
 			_rewardedAdsCallback = null;
 		}
     }

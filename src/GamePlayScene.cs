@@ -762,9 +762,12 @@ public class GamePlayScene : BasicUI {
 			yield return new WaitForSeconds (1);
 		}
 
-		// On a sync error the continue button never appears, so input stays blocked.
+		// On a sync error the save is tried again, and the continue button appears once it goes
+		// through.
 		if (player.GotSyncError ()) {
 			syncText.GetComponent<Text> ().text = "Connection Lost";
+			player.Save ();
+			StartCoroutine (WaitForWonArcade (player));
 		} else {
 			PlayWonAnimationPart2(0);
 		}

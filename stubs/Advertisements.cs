@@ -1,5 +1,6 @@
 // Stand-in for Unity Ads (an ad service, not on these machines): not supported, as on a desktop,
-// unless a test sets isSupported; a show plays to its end.
+// unless a test sets isSupported; a show ends with showResult, played to its end unless a test says
+// otherwise.
 using System;
 
 namespace UnityEngine.Advertisements {
@@ -16,6 +17,7 @@ namespace UnityEngine.Advertisements {
 
 	public static class Advertisement {
 		public static bool isSupported = false;
+		public static ShowResult showResult = ShowResult.Finished;
 
 		public static bool IsReady () {
 			return isSupported;
@@ -29,7 +31,7 @@ namespace UnityEngine.Advertisements {
 		}
 
 		public static void Show (string placementId, ShowOptions options) {
-			options.resultCallback (ShowResult.Finished);
+			options.resultCallback (showResult);
 		}
 	}
 }

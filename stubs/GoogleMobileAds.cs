@@ -1,5 +1,5 @@
 // Stand-in for the Google Mobile Ads plugin (an ad service, not on these machines): a load fills an
-// ad at once and a show plays it to its end.
+// ad at once, or fails while a test has set offline, and a show plays it to its end.
 using System;
 
 namespace GoogleMobileAds.Api {
@@ -23,6 +23,7 @@ namespace GoogleMobileAds.Api {
 		public static int shows;
 		bool loaded;
 		public event EventHandler<EventArgs> OnAdClosed;
+		public event EventHandler<EventArgs> OnAdFailedToLoad;
 
 		public InterstitialAd (string adUnitId) {
 		}
@@ -48,12 +49,18 @@ namespace GoogleMobileAds.Api {
 
 	public class RewardBasedVideoAd {
 		public static RewardBasedVideoAd Instance = new RewardBasedVideoAd ();
+		public bool offline;
 		bool loaded;
 		public event EventHandler<Reward> OnAdRewarded;
 		public event EventHandler<EventArgs> OnAdClosed;
+		public event EventHandler<EventArgs> OnAdFailedToLoad;
 
 		public void LoadAd (AdRequest request, string adUnitId) {
-			loaded = true;
+			if (offline) {
+				OnAdFailedToLoad?.Invoke (this, EventArgs.Empty);
+			} else {
+				loaded = true;
+			}
 		}
 
 		public bool IsLoaded () {

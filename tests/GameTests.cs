@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 
 // The engine stand-in is static: one test at a time.
@@ -17,6 +18,8 @@ public class GameTests : IDisposable {
 
 	public void Dispose () {
 		File.Delete (prefs);
+		Advertisement.isSupported = false;
+		Advertisement.showResult = ShowResult.Finished;
 	}
 
 	static string Run (params string[] lines) {
@@ -222,6 +225,10 @@ public class GameTests : IDisposable {
 		screen = Run ("tap close", "type ple", "wait 1");
 		Assert.Contains ("sync: Connection Lost", screen);
 		Assert.DoesNotContain ("continue", screen);
+		// The save is tried again, and once it goes through the results come.
+		PlayerPrefs.path = prefs;
+		Assert.Contains ("continue", Run ("wait 1"));
+		Assert.Contains ("currentArcadeLevel\t2", File.ReadAllText (prefs));
 	}
 
 	[Fact]
@@ -231,7 +238,18 @@ public class GameTests : IDisposable {
 		Assert.Equal (GameConfig.StartCoins, Host.player.coins);
 		Host.player.freeGoldRegenCounter = 0;
 		Assert.Contains ("freecoins(Ads -> 60 Coins)", Run ("wait 0.1"));
+		RewardBasedVideoAd.Instance.offline = true;
 		Assert.Contains ("freecoins(00:59:5", Run ("tap freecoins"));
+		Assert.Equal (GameConfig.StartCoins + 60, Host.player.coins);
+		// The reload after that video failed; it is requested again until one loads.
+		Host.player.freeGoldRegenCounter = 0;
+		Assert.Contains ("freecoins(No Ads available)", Run ("wait 0.1"));
+		RewardBasedVideoAd.Instance.offline = false;
+		Assert.Contains ("freecoins(Ads -> 60 Coins)", Run ("wait 0.1"));
+		// A skipped Unity Ads video gives nothing.
+		Advertisement.isSupported = true;
+		Advertisement.showResult = ShowResult.Skipped;
+		Run ("tap freecoins");
 		Assert.Equal (GameConfig.StartCoins + 60, Host.player.coins);
 	}
 
