@@ -124,9 +124,9 @@ public class GamePlayScene : BasicUI {
 			} else if (confirmedBoosterType == 4) {
 				// Sub-level purchases set one rule bit on top of the current flags with a bitwise
 				// OR, so bits that are already set are kept.
-				FindObjectOfType<Player> ().BuySubLevel (currentGameMode, this.currentSubLevel | GameState.ruleHideCharacters);
+				FindObjectOfType<Player> ().BuySubLevel (currentGameMode, currentSubLevel | GameState.ruleHideCharacters);
 			} else if (confirmedBoosterType == 5) {
-				FindObjectOfType<Player> ().BuySubLevel (currentGameMode, this.currentSubLevel | GameState.ruleHideRevealButton);
+				FindObjectOfType<Player> ().BuySubLevel (currentGameMode, currentSubLevel | GameState.ruleHideRevealButton);
 			} else {
 				//wrong case
 			}
@@ -649,7 +649,7 @@ public class GamePlayScene : BasicUI {
 			if (currentGameMode == GameState.modeArcade) {
 				FindObjectOfType<Player>().wonArcade();
 			} else if (currentGameMode == GameState.modeRandom) {
-				int currentLevel = FindObjectOfType<Player>().startRandomLevel();
+				FindObjectOfType<Player>().startRandomLevel();
 			}
 			FindObjectOfType<AppDirector>().PlaySfx("correct", 1.0f);
 
@@ -984,7 +984,7 @@ public class GamePlayScene : BasicUI {
 		if (freeCoinsButton.GetComponentInChildren<Text>().text  == "Ads -> 60 Coins" && AdsHelper.GetSingleton().IsThereAnyRewardedAdsReady()) {
 			FindObjectOfType<AppDirector> ().PlaySfx ("place", 1.0f);
 			watchingAdType = GameState.freeCoinsGetType;
-			AdsHelper.GetSingleton().ShowRewardedAds(new Action(this.WatchedAdsForFreeCoins));
+			AdsHelper.GetSingleton().ShowRewardedAds(WatchedAdsForFreeCoins);
 		} else {
 			FindObjectOfType<AppDirector> ().PlaySfx ("pull-back", 1.0f);
 		}
